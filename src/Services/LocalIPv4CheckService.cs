@@ -12,7 +12,7 @@ namespace _albenix.Services
     /// </summary>
     public class LocalIPv4CheckService
     {
-        public async Task<(string status, Brush color)> GetLocalIPv4Async()
+        public async Task<(string localIP, Brush color)> GetLocalIPv4Async()
         {
             try
             {

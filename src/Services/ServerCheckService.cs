@@ -9,7 +9,7 @@ namespace _albenix.Services
 {
     public class ServerCheckService
     {
-        public async Task<(string status, Brush color, string detail)> CheckServersFromFileAsync()
+        public async Task<(string status, Brush color, string loseServerList)> CheckServersFromFileAsync()
         {
             // A relative path, resolved against the current working directory. A missing file
             // throws out of this method, because there is no catch here.

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace _albenix
+{
+    public partial class App : Application
+    {
+    }
+}
