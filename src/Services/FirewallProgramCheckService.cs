@@ -33,7 +33,7 @@ namespace _albenix.Services
                 return (
                     "程序 机房管理 已被防火墙放通。\n点按钮查看是否是启动的机房版路径",
                     Brushes.GreenYellow,
-                     string.Join("\n ", matchedPrograms)
+                     string.Join("\n", matchedPrograms)
                 );
             }
 

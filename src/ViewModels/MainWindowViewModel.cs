@@ -141,8 +141,6 @@ namespace _albenix.ViewModels
             var result_fw = await FirewallProgramCheckService.CheckFirewallProgramAsync();
             CheckItems[4].Status = result_fw.status;
             CheckItems[4].StatusColor = result_fw.color;
-            // Matched paths come joined by "\n "; the firewall window splits on '\n' only, so each
-            // later path keeps a leading space.
             fireWall = result_fw.returnProgram;
 
             var LocalIPv4CheckService = new LocalIPv4CheckService();
