@@ -23,7 +23,7 @@ namespace _albenix.Services
                     // would end the value early. Stripping all quotes keeps it one token. The same
                     // text is used for both the rule name ("Allow <path>") and the program.
                     string safePath = programPath?.Replace("\"", string.Empty);
-                    var process = new Process
+                    using var process = new Process
                     {
                         StartInfo = new ProcessStartInfo
                         {
@@ -71,7 +71,7 @@ namespace _albenix.Services
                     // NullReferenceException - ...".
                     programPath = programPath.Trim().Trim('"').Replace("\"", string.Empty);  // 清理路径
 
-                    var process = new Process
+                    using var process = new Process
                     {
                         StartInfo = new ProcessStartInfo
                         {

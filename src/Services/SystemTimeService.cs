@@ -18,7 +18,7 @@ namespace _albenix.Services
                 try
                 {
                     // 注册 Windows 时间服务
-                    Process registerProcess = new Process
+                    using Process registerProcess = new Process
                     {
                         StartInfo = new ProcessStartInfo
                         {
@@ -41,7 +41,7 @@ namespace _albenix.Services
                     }
 
                     // 启动 Windows 时间服务
-                    Process startProcess = new Process
+                    using Process startProcess = new Process
                     {
                         StartInfo = new ProcessStartInfo
                         {
@@ -86,7 +86,7 @@ namespace _albenix.Services
                     }
 
                     // 执行时间同步
-                    Process process = new Process
+                    using Process process = new Process
                     {
                         StartInfo = new ProcessStartInfo
                         {

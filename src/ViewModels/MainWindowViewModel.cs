@@ -84,6 +84,12 @@ namespace _albenix.ViewModels
 
         public void OnGenerateServerFile(object obj)
         {
+            // Before the check run, or when it found no address, the field holds no IPv4 address.
+            if (!System.Net.IPAddress.TryParse(localIpv4, out _))
+            {
+                MessageBox.Show("还没有获取到本机ipv4地址，请先点击“开始检查”");
+                return;
+            }
             MessageBox.Show("选择学生端所在的文件夹，以生成 fuwuqi.wb 文件");
             var folderBrowserDialog = new FolderBrowserDialog();
             folderBrowserDialog.Description = "选择学生端所在的文件夹";
