@@ -40,14 +40,13 @@ namespace _albenix.Services
 
         private async Task<DateTime> GetNetworkTimeAsync()
         {
-            const string ntpServer = "ntp.aliyun.com";
             var ntpData = new byte[48];
             ntpData[0] = 0x1B; // LI, Version, Mode
 
             // 使用异步 UDP
             using (var udpClient = new UdpClient())
             {
-                udpClient.Connect(ntpServer, 123);
+                udpClient.Connect(NtpServer, 123);
                 await udpClient.SendAsync(ntpData, ntpData.Length);
 
                 var receiveTask = udpClient.ReceiveAsync();
