@@ -65,9 +65,7 @@ namespace _albenix.Services
                 }
             }
             // Sorting is ordinal on the strings, so "4.10" would come before "4.5".
-            var isok = (versions.Count > 0, versions.OrderBy(v => v).ToList()); // 按版本排序
-
-            return isok;
+            return (versions.Count > 0, versions.OrderBy(v => v).ToList()); // 按版本排序
         }
 
         /// <summary>

@@ -51,14 +51,12 @@ namespace _albenix.Services
             }
 
             // 优先10.x.x.x‌，其次192.168.x.x‌，最后172.16-31.x.x‌及169.254.x.x
-            var bestIP = candidates
+            return candidates
                 .OrderByDescending(ip =>
                     ip.StartsWith("10.") ? 3 :
                     ip.StartsWith("192.168.") ? 2 :
                     IsInPrivateRange(ip) ? 1 : 0)
                 .FirstOrDefault();
-
-            return bestIP;
         }
 
         // 辅助方法：验证是否属于172.16.0.0/12‌或169.254.0.0/16
