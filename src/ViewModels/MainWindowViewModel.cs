@@ -65,11 +65,11 @@ namespace _albenix.ViewModels
         private async void OnSyncSystemTime(object obj)
         {
             SystemTimeService systemTimeService = new SystemTimeService();
-            var isok = await systemTimeService.SyncSystemTimeImmediatelyAsync();
-            if (isok.success)
+            var syncResult = await systemTimeService.SyncSystemTimeImmediatelyAsync();
+            if (syncResult.success)
             { MessageBox.Show("同步成功,您看下是不是可以正常登录了亲"); }
             else
-            { MessageBox.Show(isok.message); }
+            { MessageBox.Show(syncResult.message); }
 
         }
 
@@ -126,31 +126,31 @@ namespace _albenix.ViewModels
             CheckItems[0].Status = result_net.status;
             CheckItems[0].StatusColor = result_net.color;
 
-            var ServerCheckService = new ServerCheckService();
-            var result_server = await ServerCheckService.CheckServersFromFileAsync();
+            var serverCheckService = new ServerCheckService();
+            var result_server = await serverCheckService.CheckServersFromFileAsync();
             CheckItems[1].Status = result_server.status;
             CheckItems[1].StatusColor = result_server.color;
             loseServer= result_server.loseServerList;
 
-            var DotNetFrameworkCheckService = new DotNetFrameworkCheckService();
-            var result_donet = await DotNetFrameworkCheckService.CheckDotNetFrameworkAsync();
-            CheckItems[2].Status = result_donet.status;
-            CheckItems[2].StatusColor = result_donet.color;
-            version = result_donet.foundReleases;
+            var dotNetFrameworkCheckService = new DotNetFrameworkCheckService();
+            var result_dotnet = await dotNetFrameworkCheckService.CheckDotNetFrameworkAsync();
+            CheckItems[2].Status = result_dotnet.status;
+            CheckItems[2].StatusColor = result_dotnet.color;
+            version = result_dotnet.foundReleases;
 
-            var SystemTimeCheckService = new SystemTimeCheckService();
-            var result_time = await SystemTimeCheckService.CheckSystemTimeAsync();
+            var systemTimeCheckService = new SystemTimeCheckService();
+            var result_time = await systemTimeCheckService.CheckSystemTimeAsync();
             CheckItems[3].Status = result_time.status;
             CheckItems[3].StatusColor = result_time.color;
 
-            var FirewallProgramCheckService = new FirewallProgramCheckService();
-            var result_fw = await FirewallProgramCheckService.CheckFirewallProgramAsync();
+            var firewallProgramCheckService = new FirewallProgramCheckService();
+            var result_fw = await firewallProgramCheckService.CheckFirewallProgramAsync();
             CheckItems[4].Status = result_fw.status;
             CheckItems[4].StatusColor = result_fw.color;
             fireWall = result_fw.returnProgram;
 
-            var LocalIPv4CheckService = new LocalIPv4CheckService();
-            var result_ip = await LocalIPv4CheckService.GetLocalIPv4Async();
+            var localIPv4CheckService = new LocalIPv4CheckService();
+            var result_ip = await localIPv4CheckService.GetLocalIPv4Async();
             // The status text of this row is the address itself rather than a message.
             CheckItems[5].Status = result_ip.localIP;
             CheckItems[5].StatusColor = result_ip.color;
